@@ -51,6 +51,6 @@ public class LReverb : MonoBehaviour
 
     public float GetLevel()
     {
-        return transform.position.y;
+        return 1 - transform.position.y;
     }
 }

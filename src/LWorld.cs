@@ -796,6 +796,7 @@ public class LWorld : MonoBehaviour
                 }
 
                 reverb = Instantiate(reverb_prefab, world.reverb_parent);
+                reverb.name = prefab_name;
                 reverb.Initialize();
             }
 
@@ -805,7 +806,10 @@ public class LWorld : MonoBehaviour
 
         protected void Condition(bool condition, System.Action act_if, System.Action act_else = null)
         {
-
+            if (condition)
+                act_if();
+            else if (act_else != null)
+                act_else();
         }
 
         protected bool CheckTag(string tag)

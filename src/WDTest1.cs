@@ -104,7 +104,7 @@ public override void Logic() {
 Room( world.player.room.name, () => {
 
 if( world.player.parent_node_stack.Count == 0 && !world.FindNode( "tutorial2.portal" ).GetTag("visited") ) {
-Act("nothing");
+Act("nothing", true, true);
 }
 
 });

@@ -29,18 +29,18 @@ public class SharedTests
         Simulation.StartScene(() => gesture = new GameObject("Player").AddComponent<TouchGesture>());
         var center = new Vector2(500, 500);
 
-        Recorder.Touch(center, new Vector2(200, 520), 0.1f);
+        Play.Touch(center, new Vector2(200, 520), 0.1f);
         Assert.True(gesture.SwipeLeft());
         Assert.False(gesture.SwipeRight() || gesture.SwipeUp() || gesture.SwipeDown() || gesture.Tap());
-        Recorder.Touch(center, new Vector2(800, 480), 0.1f);
+        Play.Touch(center, new Vector2(800, 480), 0.1f);
         Assert.True(gesture.SwipeRight());
-        Recorder.Touch(center, new Vector2(520, 800), 0.1f);
+        Play.Touch(center, new Vector2(520, 800), 0.1f);
         Assert.True(gesture.SwipeUp());
-        Recorder.Touch(center, new Vector2(480, 200), 0.1f);
+        Play.Touch(center, new Vector2(480, 200), 0.1f);
         Assert.True(gesture.SwipeDown(true));
         Assert.False(gesture.SwipeDown(true));
 
-        Recorder.Touch(center, center, 0.1f);
+        Play.Touch(center, center, 0.1f);
         Assert.True(gesture.Tap());
         Assert.False(gesture.SwipeDown() || gesture.LongTap());
         Simulation.Step();

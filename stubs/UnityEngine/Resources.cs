@@ -147,12 +147,13 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         string shown = "";
 
-        // Tells the listener each time the text changes.
+        // Tells the listener each time the text changes; null is kept as empty text.
         public string text
         {
             get { return shown; }
             set
             {
+                value = value ?? "";
                 if (value == shown)
                     return;
                 shown = value;

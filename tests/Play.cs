@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -5,22 +6,34 @@ using UnityEngine.UI;
 // The scene runs on one engine at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-// Hears what the scene shows, plays and logs, and plays the player's part.
-public class Recorder : ISimulationListener
+// Plays the player's part in a scene, and hears what it shows, plays and logs.
+public class Play : ISimulationListener
 {
     public List<string> texts = new List<string>();
     public List<string> sounds = new List<string>();
-    public List<string> logs = new List<string>();
+
+    public Play(Action scene)
+    {
+        Simulation.StartScene(scene, this);
+    }
 
     public void TextChanged(Text text) { texts.Add(text.name + ": " + text.text); }
     public void SoundStarted(AudioSource source, AudioClip clip, float volume) { sounds.Add(clip.name); }
-    public void Logged(string line) { logs.Add(line); }
+    public void Logged(string line) { throw new Xunit.Sdk.XunitException(line); }
 
-    public void Clear()
+    public bool Said(string text) { return texts.Contains("Subtitles: " + text); }
+
+    public void Key(KeyCode key, float held_s = Simulation.frame_step_s)
     {
-        texts.Clear();
-        sounds.Clear();
-        logs.Clear();
+        Simulation.PressKey(key);
+        Simulation.Run(held_s);
+        Simulation.ReleaseKey(key);
+        Simulation.Step();
+    }
+
+    public void Wait(float seconds)
+    {
+        Simulation.Run(seconds);
     }
 
     public static void Touch(Vector2 from, Vector2 to, float held_s)
