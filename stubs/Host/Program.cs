@@ -12,7 +12,7 @@ public class Program : ISimulationListener
     public static int Main(string[] args)
     {
         string scene = args.Length > 0 ? args[0] : "";
-        Action build = scene == "world" ? Scenes.World : (Action)null;
+        Action build = scene == "world" ? Scenes.World : scene == "landmarks" ? Scenes.Landmarks : (Action)null;
         if (build == null)
         {
             Console.Error.WriteLine("usage: Host world|landmarks");
@@ -20,7 +20,6 @@ public class Program : ISimulationListener
         }
         Console.WriteLine("Commands: key NAME [SECONDS], swipe left|right|up|down, touch [SECONDS], wait SECONDS, sounds, gizmos");
         Simulation.StartScene(build, new Program());
-        Simulation.Step();
 
         string line;
         while ((line = Console.ReadLine()) != null)

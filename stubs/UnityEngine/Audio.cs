@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        internal static List<AudioSource> delayed = new List<AudioSource>();
+        internal static List<AudioSource> starting = new List<AudioSource>(); // told to the listener at the end of the frame they start in
 
         public AudioClip clip;
         public bool loop;
@@ -62,11 +62,8 @@ namespace UnityEngine
         {
             playing = true;
             play_start_s = Time.time + delay_s;
-            delayed.Remove(this);
-            if (delay_s > 0)
-                delayed.Add(this);
-            else
-                report(clip, volume);
+            starting.Remove(this);
+            starting.Add(this);
         }
 
         public void PlayOneShot(AudioClip one_shot, float volume_scale = 1)
@@ -77,7 +74,7 @@ namespace UnityEngine
         public void Stop()
         {
             playing = false;
-            delayed.Remove(this);
+            starting.Remove(this);
         }
 
         internal override void awake()
@@ -92,12 +89,12 @@ namespace UnityEngine
                 Simulation.listener.SoundStarted(this, played, played_volume);
         }
 
-        internal static void start_delayed()
+        internal static void report_started()
         {
-            foreach (var source in delayed.ToArray())
+            foreach (var source in starting.ToArray())
                 if (Time.time >= source.play_start_s)
                 {
-                    delayed.Remove(source);
+                    starting.Remove(source);
                     if (source)
                         source.report(source.clip, source.volume);
                 }

@@ -31,7 +31,8 @@ namespace UnityEngine
 
         static Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
 
-        // Builds a scene (nothing awakes while it is built), then runs every Awake, then every Start.
+        // Builds a scene (nothing awakes while it is built), then runs every Awake, then the first
+        // frame, whose Starts come first.
         public static void StartScene(Action build, ISimulationListener scene_listener = null)
         {
             roots.Clear();
@@ -44,7 +45,7 @@ namespace UnityEngine
             Input.reset();
             Random.seed(1);
             Resources.reset();
-            AudioSource.delayed.Clear();
+            AudioSource.starting.Clear();
 
             loading = true;
             build();
@@ -53,14 +54,18 @@ namespace UnityEngine
                 if (in_scene(component.gameObject))
                     component.awake();
             scene_components.Clear();
-            run_starts();
-            end_frame();
+            run_frame();
         }
 
-        // One frame: input, pending Starts, Update, coroutines, LateUpdate, then the frame's destroys.
         public static void Step()
         {
             Time.set_frame(Time.frameCount + 1);
+            run_frame();
+        }
+
+        // One frame: input, pending Starts, Update, coroutines, LateUpdate, then the frame's destroys.
+        static void run_frame()
+        {
             Input.next_frame();
             run_starts();
             send_all("Update");
@@ -199,7 +204,7 @@ namespace UnityEngine
             destroy_queue.Clear();
             behaviours.RemoveAll(behaviour => behaviour.destroyed);
             coroutines.RemoveAll(coroutine => coroutine.owner.destroyed);
-            AudioSource.start_delayed();
+            AudioSource.report_started();
         }
     }
 
