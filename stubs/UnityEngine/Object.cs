@@ -48,11 +48,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         // Takes effect at the end of the frame.
         public static void Destroy(Object obj)
         {
@@ -274,11 +269,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float seconds;
 
@@ -288,7 +279,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
@@ -316,7 +307,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parent_transform; }
-            set { SetParent(value); }
         }
 
         public Vector3 position

@@ -225,7 +225,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Space, Return, UpArrow, DownArrow, LeftArrow, RightArrow, RightShift, F5
+        Space, Return, UpArrow, DownArrow, LeftArrow, RightArrow, RightShift, F5
     }
 
     public enum TouchPhase
