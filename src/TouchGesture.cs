@@ -2,14 +2,14 @@ using UnityEngine;
 
 public class TouchGesture : MonoBehaviour
 {
-    public float swipe_min_distance = 100.0f; // screen pixels
-    public float long_tap_s = 0.5f; // same as LPlayer's long spacebar press
+    const float swipe_min_distance = 100.0f; // screen pixels
+    const float long_tap_s = 0.5f; // same as LPlayer's long spacebar press
 
     // last touch, in screen pixels
     public Vector2 start_position;
     public Vector2 end_position;
-    public float start_time;
     public float end_time;
+    float start_time;
 
     bool touching;
     bool ended; // the last touch is finished

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class VOManager : MonoBehaviour
 {
-    public const string vo_resources_path = "VO"; // voice-over clips, each named by the hash of its text
+    const string vo_resources_path = "VO"; // voice-over clips, each named by the hash of its text
 
     Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
 
