@@ -62,8 +62,8 @@ namespace UnityEngine
                 string[] files = Directory.GetFiles(dir, "*.wav", SearchOption.AllDirectories);
                 Array.Sort(files, StringComparer.Ordinal);
                 foreach (var file in files)
-                    if (load_clip(file) is T)
-                        found.Add((T)(Object)load_clip(file));
+                    if (load_clip(file) is T clip)
+                        found.Add(clip);
             }
             foreach (var pair in prefabs)
                 if (pair.Key.StartsWith(path.TrimEnd('/') + "/") && pair.Value is T)
