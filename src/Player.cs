@@ -157,7 +157,7 @@ public class Player : MonoBehaviour {
 						origin_return_sound.PlayOneShot(origin_return_sound.clip);
 				
 					deck_index = Tools.Mod(deck_index + input_dir, landmark_deck.Count);
-					SetLandmark(landmark_deck[deck_index], true);
+					SetLandmark(landmark_deck[deck_index], false);
 					prev_move_dir = input_dir;
 				}
 			

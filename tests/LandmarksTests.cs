@@ -58,21 +58,14 @@ public class LandmarksTests
     }
 
     [Fact]
-    public void L2_StepsThroughTheDeckWithFocusMovementAndReturnSounds()
+    public void L2_StepsThroughTheDeckWithFocusAndReturnSoundsButNoMovementSound()
     {
         Start();
         play.Wait(2.5f);
-        var movement = Find("Porch", "Bench").GetRoom().movement_sound;
-        play.Key(KeyCode.RightArrow);
-        play.Wait(0.2f);
+        play.sounds.Clear();
+        Do(KeyCode.RightArrow);
         Assert.Equal(Find("Porch", "Bench"), player.player_landmark);
         Assert.Contains("tap_glass", play.sounds);
-        Assert.True(movement.isPlaying);
-        Assert.True(movement.volume > 0 && movement.volume < 1);
-        play.Wait(1);
-        Assert.Equal(1, movement.volume);
-        play.Wait(1.5f);
-        Assert.False(movement.isPlaying);
 
         Do(KeyCode.RightArrow);
         Do(KeyCode.RightArrow);
@@ -80,6 +73,7 @@ public class LandmarksTests
         Assert.Contains("confirm_blip", play.sounds);
         Do(KeyCode.LeftArrow);
         Assert.Equal(Find("Porch", "Steps"), player.player_landmark);
+        Assert.DoesNotContain("cloth9", play.sounds);
     }
 
     [Fact]
@@ -130,6 +124,15 @@ public class LandmarksTests
         Assert.Equal(0, Ambience("Porch").volume);
         Assert.Equal(1, Ambience("Garden").volume);
         Assert.Equal(0, Find("Porch", "Steps").focus_sound.volume);
+
+        // Following the connection fades the new room's movement sound in and out.
+        var movement = Find("Garden", "Gate").GetRoom().movement_sound;
+        Assert.True(movement.isPlaying);
+        Assert.True(movement.volume > 0 && movement.volume < 1);
+        play.Wait(0.5f);
+        Assert.Equal(1, movement.volume);
+        play.Wait(1.6f);
+        Assert.False(movement.isPlaying);
     }
 
     [Fact]
