@@ -204,6 +204,8 @@ public class LSpeaker : MonoBehaviour
 			{
 				display_text_fade_start_time_s = -1f;
 				text.text = "";
+				text.color = Color.white;
+				is_display_text = false;
 			}
 		}
 	}

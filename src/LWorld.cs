@@ -122,7 +122,7 @@ public class LWorld : MonoBehaviour
                 Debug.LogWarning(string.Format("Must specify a name."));
             }
 
-            if (world.FindNode(name, room) && singular)
+            if (room && world.FindNode(name, room) && singular)
             {
                 Debug.LogWarning(string.Format("Node '{0}' already exists in room '{1}'.", name, room.transform.name));
                 return;
@@ -970,6 +970,11 @@ public class LWorld : MonoBehaviour
 
             // Otherwise recursively scan for rooms.
             room = FindRoom(node_names[i], room);
+
+            if (!room)
+            {
+                return null;
+            }
         }
 
         return null;
@@ -1370,11 +1375,11 @@ public class LWorld : MonoBehaviour
 
                 if (transition.ease == LEaseType.EaseIn)
                 {
-                    n = 1.0f - Mathf.Pow(n - 1.0f, transition.ease_exponent);
+                    n = Mathf.Pow(n, transition.ease_exponent);
                 }
                 else if (transition.ease == LEaseType.EaseOut)
                 {
-                    n = Mathf.Pow(n, transition.ease_exponent);
+                    n = 1.0f - Mathf.Pow(1.0f - n, transition.ease_exponent);
                 }
 
                 foreach (var ambient in ambients)

@@ -345,6 +345,12 @@ public class WorldTests
         Assert.Equal(0.5f, speaker.text.color.a, 1);
         play.Wait(1);
         Assert.Equal("", speaker.text.text);
+
+        // Once faded, subtitles show again, opaque.
+        speaker.Speak("Your pack.");
+        play.Wait(2.5f);
+        Assert.Equal("Your pack.", speaker.text.text);
+        Assert.Equal(Color.white, speaker.text.color);
     }
 
     [Fact]
@@ -470,8 +476,8 @@ public class WorldTests
 
     [Theory]
     [InlineData(LEaseType.Linear, 0.4f)]
-    [InlineData(LEaseType.EaseIn, 0.6f)]
-    [InlineData(LEaseType.EaseOut, 0.2f)]
+    [InlineData(LEaseType.EaseIn, 0.2f)]
+    [InlineData(LEaseType.EaseOut, 0.6f)]
     public void TransitionEasesAtItsMidpoint(LEaseType ease, float volume)
     {
         Start(true);
