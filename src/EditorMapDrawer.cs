@@ -9,7 +9,7 @@ public class EditorMapDrawer : MonoBehaviour
         Room[] all_rooms = transform.GetComponentsInChildren<Room>();
         for (int i = 0; i < all_rooms.Length; i++)
             for (int j = i+1; j < all_rooms.Length; j++)
-                if (get_connection(all_rooms[i], all_rooms[j]))
+                if (get_connection(all_rooms[i], all_rooms[j]) || get_connection(all_rooms[j], all_rooms[i]))
                     draw_connection(all_rooms[i], all_rooms[j]);
 
         for (int i = 0; i < all_rooms.Length; i++)
