@@ -267,9 +267,9 @@ public class LPlayer : MonoBehaviour
         {
             held.transform.SetParent(room.transform);
 
-            int sll = node.transform.GetSiblingIndex();
-            if (sll == 0) sll++;
-            held.transform.SetSiblingIndex(sll);
+            int sibling_index = node.transform.GetSiblingIndex();
+            if (sibling_index == 0) sibling_index++;
+            held.transform.SetSiblingIndex(sibling_index);
 
             FocusNode(held, true, speaker.vo_enabled); // no point in narrating a node that left the room
             held = null;
