@@ -39,7 +39,7 @@ public class LSFX : MonoBehaviour
         src.reverbZoneMix = reverb_mix1;
 
         lowpass_filter.cutoffFrequency = lowpass1;
-        lowpass_filter.enabled = lowpass1 < 22000;
+        lowpass_filter.enabled = lowpass1 < LWorld.k_max_lowpass;
         
         if (background)
         {
@@ -93,7 +93,7 @@ public class LSFX : MonoBehaviour
 
         float freq = Mathf.Lerp(lowpass0, lowpass1, t);
         lowpass_filter.cutoffFrequency = freq;
-        lowpass_filter.enabled = freq >= 0 && freq < 22000;
+        lowpass_filter.enabled = freq >= 0 && freq < LWorld.k_max_lowpass;
     }
 
     public void EndTransition()

@@ -560,7 +560,7 @@ public class LWorld : MonoBehaviour
             return the_sfx;
         }
 
-        protected void SFX(string filename, float volume = 1.0f, float pan = 0.0f, float spatial = 0.0f, float angle_deg = 0.0f, float spread = 0.0f, float lowpass = 22000.0f,
+        protected void SFX(string filename, float volume = 1.0f, float pan = 0.0f, float spatial = 0.0f, float angle_deg = 0.0f, float spread = 0.0f, float lowpass = k_max_lowpass,
                            float reverb_mix = 0.0f, float delay_s = 0.0f, bool condition = true)
         {
             if (world.loading_sfx)
@@ -583,7 +583,7 @@ public class LWorld : MonoBehaviour
         }
 
         protected void SFXAct(string act_name, string filename, LTransition transition = null, float volume = 1.0f, float pan = 0.0f, float spatial = 0.0f, float angle_deg = 0.0f,
-                              float spread = 0.0f, float lowpass = 22000.0f, float reverb_mix = 0.0f, float delay_s = 0.0f, bool condition = true)
+                              float spread = 0.0f, float lowpass = k_max_lowpass, float reverb_mix = 0.0f, float delay_s = 0.0f, bool condition = true)
         {
             if (world.loading_sfx)
             {
@@ -637,7 +637,7 @@ public class LWorld : MonoBehaviour
         }
 
         protected void SFXEvent(string event_name, string filename, LTransition transition = null, float volume = 1.0f, 
-                                float pan = 0.0f, float spatial = 0.0f, float angle_deg = 0.0f, float spread = 0.0f, float lowpass = 22000.0f, 
+                                float pan = 0.0f, float spatial = 0.0f, float angle_deg = 0.0f, float spread = 0.0f, float lowpass = k_max_lowpass, 
                                 float reverb_mix = 0.0f, float delay_s = 0.0f, bool condition = true)
         {
             if (world.loading_sfx)
@@ -679,7 +679,7 @@ public class LWorld : MonoBehaviour
         }
 
         protected void SFXAmbient(string filename, float volume = 1.0f, float pan = 0.0f, float spatial = 0.0f, float angle_deg = 0.0f, float spread = 0.0f, 
-                                  float lowpass = 22000.0f, float reverb_mix = 0.0f, float delay_s = 0.0f,  bool condition = true)
+                                  float lowpass = k_max_lowpass, float reverb_mix = 0.0f, float delay_s = 0.0f,  bool condition = true)
         {
             if (world.loading_sfx)
             {
@@ -716,7 +716,7 @@ public class LWorld : MonoBehaviour
         }
 
         protected void SFXMusic(string filename, float volume = 1.0f, float pan = 0.0f, float spatial = 0.0f, float angle_deg = 0.0f, float spread = 0.0f,
-                        float lowpass = 22000.0f, float reverb_mix = 0.0f, float delay_s = 0.0f, bool condition = true)
+                        float lowpass = k_max_lowpass, float reverb_mix = 0.0f, float delay_s = 0.0f, bool condition = true)
         {
             if (world.loading_sfx)
             {
@@ -752,7 +752,7 @@ public class LWorld : MonoBehaviour
             SFXInternal(filename, null, volume, pan, spatial, angle_deg, spread, lowpass, reverb_mix, delay_s, false, true);
         }
 
-        protected void SFXPrecedingAmbients(float volume_mult = 1.0f, float max_lowpass = 22000.0f)
+        protected void SFXPrecedingAmbients(float volume_mult = 1.0f, float max_lowpass = k_max_lowpass)
         {
             if ((node && world.player.IsAtNode(node, false)) || (!node && world.player.IsInRoom(room, false)))
             {
@@ -769,7 +769,7 @@ public class LWorld : MonoBehaviour
             }
         }
 
-        protected void SFXModifyAmbients(float volume_mult = 1.0f, float max_lowpass = 22000.0f)
+        protected void SFXModifyAmbients(float volume_mult = 1.0f, float max_lowpass = k_max_lowpass)
         {
             if ((node && world.player.IsAtNode(node, false)) || (!node && world.player.IsInRoom(room, false)))
             {
