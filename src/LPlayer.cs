@@ -194,7 +194,7 @@ public class LPlayer : MonoBehaviour
             {
                 bool clear_queue = Time.time > speaker.last_queue_time_s;
                 speaker.Speak(node.desc, null, clear_queue, node.desc_delay_s, last_oneshot, world.IsAudioTransitioning);
-                wait_for_speaker = node.present_type == LPresentType.StartScreen ? false : true;
+                wait_for_speaker = node.present_type != LPresentType.StartScreen;
             }
         }
 

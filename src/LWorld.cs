@@ -155,7 +155,7 @@ public class LWorld : MonoBehaviour
             // There can be only one
             GameObject.Destroy(world.next_event);
 
-            world.next_event = obj.gameObject.AddComponent<LAct>();
+            world.next_event = obj.AddComponent<LAct>();
             world.next_event.act_name = name;
             world.next_event.action = action;
             world.next_event.event_wait_for_speaker = wait_for_speaker;
@@ -942,7 +942,7 @@ public class LWorld : MonoBehaviour
                 return true;
             }
 
-            trans = trans.transform.parent;
+            trans = trans.parent;
         }
 
         return false;

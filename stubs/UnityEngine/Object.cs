@@ -146,11 +146,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public GameObject(string name = "New Game Object")
         {
             this.name = name;
