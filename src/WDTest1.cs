@@ -174,8 +174,8 @@ Node("switch");
 Act("flip", true, false, (LNode n) => {
 n.state["on"] = !n.GetTag("on");
 var portal = world.FindNode( "tutorial2.portal" );
-var key = world.FindNode( "tutorial2.control_panel.slot" ).GetTag("key_inserted");
-if( n.state["on"] && key ) {
+var key_inserted = world.FindNode( "tutorial2.control_panel.slot" ).GetTag("key_inserted");
+if( n.state["on"] && key_inserted ) {
 if( !portal.GetTag("cleaned") && !portal.GetTag("cleaning") ) {
 FireEvent( "tutorial_start_cleaning", (LNode a) => {
 portal.state["cleaning"] = true;
@@ -238,11 +238,11 @@ var portal_cleaned = CheckTag( "tutorial2.portal", "cleaned" );
 Node("origin");
 Desc("This is the portal room. A square jacuzzi is erected in the room's center, replete with steaming water. Condensation glimmers on an array of brass pipes that hang above, an upside-down organ. Against the far wall is a panel of strange controls and blinking lights.", true, LPresentType.FirstTime, 2f );
 Node("portal");
-var p = CheckTag("active");
+var portal_active = CheckTag("active");
 Desc("The portal. It's not yet activated, you can clearly see the bottom of the tub. You'll have to calibrate the portal for your target destination. For that you'll need the data cube in your pack. Swipe down to open your pack.", true, LPresentType.FirstTime, 0f );
 Desc("The submersion portal is covered in a thick layer of soap suds.", portal_cleaning, LPresentType.Never, 0f );
 Desc("The portal. It's not yet activated, you can clearly see the bottom of the tub. You'll have to calibrate the portal for your target destination.", portal_cleaned, LPresentType.Never, 0f );
-Desc("Looking into the jacuzzi is like looking up from underwater, you can just make out the sun on the other side.", p, LPresentType.FirstTime, 0f );
+Desc("Looking into the jacuzzi is like looking up from underwater, you can just make out the sun on the other side.", portal_active, LPresentType.FirstTime, 0f );
 Node("control_panel");
 Desc("The control panel. Swipe up to take a closer look. You'll find that you can swipe up to open cupboards and chests as well.", true);
 Room("control_panel", () => {
@@ -252,9 +252,9 @@ Desc( "The console reads: Cleaning cycle. E-T-A, five rotations.", portal_cleani
 Desc( "The console reads: Cleaning cycle. E-T-A, one and a half rotations.", portal_half_cleaned, LPresentType.FirstTime, 0f );
 Desc( "No more messages, it seems the cleaning cycle has ended.", portal_cleaned, LPresentType.FirstTime, 0f );
 Node("slot");
-bool k = CheckTag("key_inserted");
-Desc("A square slot, it looks like something could be inserted into it.", !k, LPresentType.FirstTime, 0f );
-Desc("The cube glows in its slot.", k, LPresentType.Never, 0f );
+bool key_inserted = CheckTag("key_inserted");
+Desc("A square slot, it looks like something could be inserted into it.", !key_inserted, LPresentType.FirstTime, 0f );
+Desc("The cube glows in its slot.", key_inserted, LPresentType.Never, 0f );
 DescAct("insert_key", "The cube slides easily into the slot, and begins to eminate a soft blue light.");
 Node("switch");
 CheckTag("on");
